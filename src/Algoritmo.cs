@@ -12,7 +12,8 @@ namespace ProjecteTFG
         public DataTable Operaciones(DataTable Tram, DataTable Rel, DataTable Sim, DataGridView Parrilla, int iteracion, double Ts,int[] EntradasP, double[] Distancias)
         {
             int[] Entradas = new int[EntradasP.Length];
-            Embotellamientos = new int[Tram.Rows.Count];
+            if (iteracion == -1)
+                Embotellamientos = new int[Tram.Rows.Count];
             Entradas = EntradasP;
             Parrilla.DataSource = Sim;
             UltimosValores = new int[Parrilla.RowCount];
@@ -68,7 +69,7 @@ namespace ProjecteTFG
                             Celda[Celda.Length - 1] = 0;
                             Celda = DesplazarInt(Celda, "Verde", TotalCoches, Convert.ToInt32(Tram.Rows[Tramo][7])); ;
                             //Insertamos los coches provinientes de otros lados si es que hay.
-                            Celda[0] = CalculoEntradaV(Tramo, Tram, Rel, Sim, Parrilla, nTemporizado, Entradas[Tramo]);
+                            Celda[0] = CalculoEntradaV(Tramo, Tram, Rel, Sim, Parrilla, ContadorSegundos, Entradas[Tramo]);
                             TotalCoches = Celda.Sum();
                             TotalPeatones = TotalPeatones + CalcularPeatones(Tramo, Tram, Sim, Parrilla, ContadorSegundos);
                         }
@@ -156,7 +157,7 @@ namespace ProjecteTFG
             if (TotalAV == 0)
                 Ratio = 1;
             else
-                Ratio = Convert.ToDouble(TotalAR / TotalAV);
+                Ratio = Convert.ToDouble(TotalAR) / TotalAV;
             Resultado = Convert.ToInt32(Convert.ToInt16(Parrilla.Rows[Tramo].Cells[1].Value) * Ratio);
             if (Resultado * CalcularTiempo(Convert.ToDouble(Tram.Rows[Tramo][5])) > 30)
                 Resultado = Convert.ToInt32(30 / CalcularTiempo(Convert.ToDouble(Tram.Rows[Tramo][5])));
@@ -185,11 +186,11 @@ namespace ProjecteTFG
                 if (TotalAV == 0)
                     Ratio = 1;
                 else
-                    Ratio = Convert.ToDouble(TotalAR / TotalAV);
+                    Ratio = Convert.ToDouble(TotalAR) / TotalAV;
                 Resultado = Convert.ToInt32(Convert.ToInt16(Sim.Rows[Tramo][1]) * Ratio);
                 if (Resultado * CalcularTiempo(Convert.ToDouble(Tram.Rows[Tramo][5])) > 45)
                     Resultado = Convert.ToInt32(45 / CalcularTiempo(Convert.ToDouble(Tram.Rows[Tramo][5])));
-                else
+                else if (Resultado < Mínimo)
                     Resultado = Mínimo;
                 return Resultado;
             }
@@ -200,11 +201,11 @@ namespace ProjecteTFG
                 if (TotalAV == 0)
                     Ratio = 1;
                 else
-                    Ratio = Convert.ToDouble(TotalAR / TotalAV);
+                    Ratio = Convert.ToDouble(TotalAR) / TotalAV;
                 Resultado = Convert.ToInt32(Convert.ToInt16(Sim.Rows[Tramo][1]) * Ratio);
                 if (Resultado * CalcularTiempo(Convert.ToDouble(Tram.Rows[Tramo][5])) > 45)
                     Resultado = Convert.ToInt32(45 / CalcularTiempo(Convert.ToDouble(Tram.Rows[Tramo][5])));
-                else
+                else if (Resultado < Mínimo)
                     Resultado = Mínimo;
                 return Resultado;
             }
@@ -226,7 +227,7 @@ namespace ProjecteTFG
                     {
                         if (Incompatibilidades[Coche] != 100 && Incompatibilidades[Coche] > 0)
                             Resultado[Coche] = 1;
-                        else
+                        else if (Resultado[Coche] != 1)
                         {
                             Resultado[Coche] = 0;
                         }
@@ -246,14 +247,14 @@ namespace ProjecteTFG
             for (int Fila = 0; Fila < Resultado.Length; Fila++)
             {
                 Temporizador = Convert.ToInt32(Tram.Rows[Fila][7]);
-                Longitud = Convert.ToInt32((Convert.ToDouble(Tram.Rows[Fila][8]) * 1000 * Convert.ToInt32(Tram.Rows[0][7])) / 5);
+                Longitud = Convert.ToInt32((Convert.ToDouble(Tram.Rows[Fila][8]) * 1000 * Convert.ToInt32(Tram.Rows[Fila][7])) / 5);
                 Color = Convert.ToBoolean(Sim.Rows[Fila][0]);
                 Totales = Convert.ToInt32(Sim.Rows[Fila][4]);
                 if (Resultado[Fila] == 1 && !Color)
                 {
                     try
                     {
-                        Compensación[Fila] = Convert.ToDouble(Totales / Longitud);
+                        Compensación[Fila] = Convert.ToDouble(Totales) / Longitud;
                     }
                     catch
                     {

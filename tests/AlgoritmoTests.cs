@@ -120,6 +120,8 @@ namespace ProjecteTFG
             Principal Ejemplo = Abrir();
             Pasos(Ejemplo, 1);
             Assert.Equal(1, Dato(Ejemplo, 1, 4));   // entran 4, pero solo tiene un carril
+            Pasos(Ejemplo, 10);
+            Assert.Equal(11, Dato(Ejemplo, 1, 4));  // los que no cupieron entran en los pasos siguientes
         }
 
         [Fact]
@@ -154,25 +156,29 @@ namespace ProjecteTFG
         public void Tiempos_RojoEntre20y30Segundos()
         {
             Principal Ventana = Abrir();
-            foreach (int Tramo in new[] { 0, 4 })
+            foreach (int Tramo in new[] { 0, 1, 4 })
             {
                 Ventana.Sim.Rows[Tramo][0] = true;
                 Ventana.Sim.Rows[Tramo][2] = 0;
             }
             Ventana.Sim.Rows[0][1] = 84;
             Ventana.Sim.Rows[4][1] = 10;
+            Ventana.Sim.Rows[1][1] = 80;
+            Ventana.Sim.Rows[1][4] = 4;
+            Ventana.Sim.Rows[1][6] = 3;   // 3/4 de los coches del rojo anterior
             Pasos(Ventana, 1);
             Assert.Equal(83, Dato(Ventana, 0, 2));   // 30,2 s de verde: 30 s de rojo
             Assert.Equal(56, Dato(Ventana, 4, 2));   // 3,6 s: 20 s
+            Assert.Equal(60, Dato(Ventana, 1, 2));   // 80 · 3/4 = 60 (21,6 s)
         }
 
         [Fact]
-        public void Tiempos_Verde30o45Segundos()
+        public void Tiempos_VerdeEntre30y45Segundos()
         {
             Principal Ventana = Abrir();
             foreach (int Tramo in new[] { 0, 4 })
             {
-                Ventana.Sim.Rows[Tramo][1] = 83;
+                Ventana.Sim.Rows[Tramo][1] = Tramo == 0 ? 83 : 100;
                 Ventana.Sim.Rows[Tramo][2] = 0;
             }
             Ventana.Sim.Rows[0][4] = 2;
@@ -181,7 +187,7 @@ namespace ProjecteTFG
             Assert.Equal(true, Dato(Ventana, 0, 0));
             Assert.Equal(125, Dato(Ventana, 0, 2));
             Assert.Equal(true, Dato(Ventana, 4, 0));
-            Assert.Equal(83, Dato(Ventana, 4, 2));
+            Assert.Equal(100, Dato(Ventana, 4, 2));   // 36 s
         }
 
         [Fact]
@@ -197,6 +203,11 @@ namespace ProjecteTFG
             Pasos(Ventana, 1);
             Assert.Equal(false, Dato(Ventana, 0, 0));
             Assert.Equal(true, Dato(Ventana, 1, 0));
+
+            Principal DosSalidas = Abrir((Tram, Rel) => Rel.Rows[5][1] = "0,50,100,0,0,0");
+            Pasos(DosSalidas, 43);   // Sur comparte con Norte la salida A, aunque no la B
+            Assert.Equal(true, Dato(DosSalidas, 0, 0));
+            Assert.Equal(false, Dato(DosSalidas, 1, 0));
         }
 
         [Fact]
