@@ -51,7 +51,7 @@ namespace ProjecteTFG
                     int TotalPeatones = Convert.ToInt16(Sim.Rows[Tramo][5]);
                     int nVerde = Convert.ToInt32(Sim.Rows[Tramo][6]);
                     int nRojo = Convert.ToInt32(Sim.Rows[Tramo][7]);
-                    int Carriles = Convert.ToInt32(Tram.Rows[Tramo][6]);
+                    int TipoSemaforo = Convert.ToInt32(Tram.Rows[Tramo][6]);
                     int ContadorSegundos = Convert.ToInt32(Sim.Rows[Tramo][12]);
                     TiempoTramo = Convert.ToDouble(Sim.Rows[Tramo][10]);
                     Min = Convert.ToDouble(Sim.Rows[Tramo][9]);
@@ -59,11 +59,11 @@ namespace ProjecteTFG
                     if (Min <= Minimo.Min())
                     {
                         //-----Luego el temporizado que estaba verde pone en rojo si es mayor que 1 o si es un stop pasa a verde.(FASE 1)
-                        if ((Temporizado >= 1 & Rojo) || Carriles == 0 || Carriles == 4)
+                        if ((Temporizado >= 1 & Rojo) || TipoSemaforo == 0 || TipoSemaforo == 4)
                         {
                             nTemporizado++;
                             ContadorSegundos++;
-                            if (Carriles != 4 && Carriles != 0)
+                            if (TipoSemaforo != 4 && TipoSemaforo != 0)
                                 Temporizado--;
                             TotalCoches = TotalCoches - UltimosValores[Tramo];
                             Celda[Celda.Length - 1] = 0;
@@ -218,18 +218,18 @@ namespace ProjecteTFG
             {
                 Resultado[i] = 0;
             }
-            for (int Tram = 0; Tram < Rel.Rows.Count; Tram++)
+            for (int Destino = 0; Destino < Rel.Rows.Count; Destino++)
             {
-                Incompatibilidades = ((Rel.Rows[Tram][1].ToString()).Split(',')).Select(x => double.Parse(x)).ToArray();
-                if (Tramo != Tram && Incompatibilidades[Tramo] != 100 && Incompatibilidades[Tramo] > 0)
+                Incompatibilidades = ((Rel.Rows[Destino][1].ToString()).Split(',')).Select(x => double.Parse(x)).ToArray();
+                if (Tramo != Destino && Incompatibilidades[Tramo] != 100 && Incompatibilidades[Tramo] > 0)
                 {
-                    for (int Coche = 0; Coche < Rel.Rows.Count; Coche++)
+                    for (int Origen = 0; Origen < Rel.Rows.Count; Origen++)
                     {
-                        if (Incompatibilidades[Coche] != 100 && Incompatibilidades[Coche] > 0)
-                            Resultado[Coche] = 1;
-                        else if (Resultado[Coche] != 1)
+                        if (Incompatibilidades[Origen] != 100 && Incompatibilidades[Origen] > 0)
+                            Resultado[Origen] = 1;
+                        else if (Resultado[Origen] != 1)
                         {
-                            Resultado[Coche] = 0;
+                            Resultado[Origen] = 0;
                         }
                     }
                 }
@@ -331,7 +331,7 @@ namespace ProjecteTFG
             int[] CalculoEntrada = new int[11];
             int Diferencia = 0;
             int Resultado = 0;
-            int Longitud = Convert.ToInt32((Tram.Rows[Tramo][7]));
+            int nCarriles = Convert.ToInt32((Tram.Rows[Tramo][7]));
             switch(EntradasP)
             {
                 case 1:
@@ -383,12 +383,12 @@ namespace ProjecteTFG
                     }
                     break;
             }
-                if (Resultado < Longitud)
+                if (Resultado < nCarriles)
                     {
-                        Diferencia = Longitud - Resultado;
+                        Diferencia = nCarriles - Resultado;
                         if (Embotellamientos[Tramo] > Diferencia)
                         {
-                            Resultado = Longitud;
+                            Resultado = nCarriles;
                             Embotellamientos[Tramo] -= Diferencia;
                         }
                         else
@@ -399,8 +399,8 @@ namespace ProjecteTFG
                     }
                     else
                     {
-                        Diferencia = Resultado - Longitud;
-                        Resultado = Longitud;
+                        Diferencia = Resultado - nCarriles;
+                        Resultado = nCarriles;
                         Embotellamientos[Tramo] += Diferencia;
                     }
                 return Resultado;
