@@ -11,10 +11,9 @@ namespace ProjecteTFG
         int[] Embotellamientos;
         public DataTable Operaciones(DataTable Tram, DataTable Rel, DataTable Sim, DataGridView Parrilla, int iteracion, double Ts,int[] EntradasP, double[] Distancias)
         {
-            int[] Entradas = new int[EntradasP.Length];
+            int[] Entradas = EntradasP;
             if (iteracion == -1)
                 Embotellamientos = new int[Tram.Rows.Count];
-            Entradas = EntradasP;
             Parrilla.DataSource = Sim;
             UltimosValores = new int[Parrilla.RowCount];
             double Min, TiempoTramo;
@@ -150,7 +149,6 @@ namespace ProjecteTFG
             Parrilla.DataSource = Sim;
             int TotalAV, TotalAR, Resultado;
             double Ratio;
-            double Distancia = Convert.ToDouble(Tram.Rows[Tramo][8]) * 1000;
             int Mínimo = Convert.ToInt32(20 / CalcularTiempo(Convert.ToDouble(Tram.Rows[Tramo][5])));
             TotalAV = Convert.ToInt32(Sim.Rows[Tramo][4]);
             TotalAR = Convert.ToInt32(Sim.Rows[Tramo][6]);
@@ -170,9 +168,7 @@ namespace ProjecteTFG
             Parrilla.DataSource = Rel;
             int TotalAV, TotalAR, Resultado;
             double Ratio;
-            int[] Resultados = new int [Parrilla.RowCount];
-            Resultados = ObtenerIncompatibilidades(Rel, Sim, Tramo);
-            double Distancia = Convert.ToDouble(Tram.Rows[Tramo][8]) * 1000;
+            int[] Resultados = ObtenerIncompatibilidades(Rel, Sim, Tramo);
             int Mínimo = Convert.ToInt32(30 / CalcularTiempo(Convert.ToDouble(Tram.Rows[Tramo][5])));
             int Desicion = Decision(Resultados, Sim, Tram,Tramo);
             TotalAV = Convert.ToInt32(Sim.Rows[Tramo][4]);
@@ -212,7 +208,7 @@ namespace ProjecteTFG
         }
         int[] ObtenerIncompatibilidades(DataTable Rel, DataTable Sim,int Tramo)
         {
-            double [] Incompatibilidades = new double [Rel.Rows.Count];
+            double[] Incompatibilidades;
             int[] Resultado = new int[Rel.Rows.Count];
             for (int i = 0; i < Rel.Rows.Count; i++)
             {
@@ -241,12 +237,11 @@ namespace ProjecteTFG
             double[] Compensación = new double[Sim.Rows.Count];
             int Longitud;
             int Bandera = 1;
-            int Temporizador, Totales;
+            int Totales;
             int ConterAR = 0;
             bool Color; double T1, T2;
             for (int Fila = 0; Fila < Resultado.Length; Fila++)
             {
-                Temporizador = Convert.ToInt32(Tram.Rows[Fila][7]);
                 Longitud = Convert.ToInt32((Convert.ToDouble(Tram.Rows[Fila][8]) * 1000 * Convert.ToInt32(Tram.Rows[Fila][7])) / 5);
                 Color = Convert.ToBoolean(Sim.Rows[Fila][0]);
                 Totales = Convert.ToInt32(Sim.Rows[Fila][4]);
@@ -323,8 +318,7 @@ namespace ProjecteTFG
         }
         public double CalcularTiempo(double Vel_KMH)
         {
-            double t = Math.Pow(((Vel_KMH * 1000) / 18000), -1);
-            return t;
+            return Math.Pow(((Vel_KMH * 1000) / 18000), -1);
         }
         int CalculoEntradaV(int Tramo, DataTable Tram, DataTable Rel, DataTable Sim, DataGridView Parrilla, int iteracion,int EntradasP)
         {
@@ -336,7 +330,7 @@ namespace ProjecteTFG
             {
                 case 1:
                     {
-                        double[] Entrada = new double[3];
+                        double[] Entrada;
                         Parrilla.DataSource = Tram;
                         Entrada = ((Tram.Rows[Tramo][9].ToString()).Split(',')).Select(x => double.Parse(x)).ToArray();
                         switch (Entrada[0])
@@ -368,7 +362,7 @@ namespace ProjecteTFG
                 default:
                     {
                         int Sum = 0;
-                        double[] Salidas = new double[Rel.Rows.Count];
+                        double[] Salidas;
                         Parrilla.DataSource = Rel;
                         Salidas = ((Rel.Rows[Tramo][1].ToString()).Split(',')).Select(x => double.Parse(x)).ToArray();
                         Parrilla.DataSource = Sim;
@@ -497,8 +491,7 @@ namespace ProjecteTFG
         }
         int ObtencionEntradas(int Tramo, int i,double[] Importancia )
         {
-            int Entradas = 0;
-            Entradas = (int)Math.Round(Importancia[i]/100 * UltimosValores[i]);
+            int Entradas = (int)Math.Round(Importancia[i]/100 * UltimosValores[i]);
             UltimosValores[i] = UltimosValores[i] - Entradas;
             return Entradas;
         }
