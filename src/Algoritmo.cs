@@ -66,7 +66,7 @@ namespace ProjecteTFG
                                 Temporizado--;
                             TotalCoches = TotalCoches - UltimosValores[Tramo];
                             Celda[Celda.Length - 1] = 0;
-                            Celda = DesplazarInt(Celda, "Verde", TotalCoches, Convert.ToInt32(Tram.Rows[Tramo][7])); ;
+                            Celda = DesplazarInt(Celda, "Verde", TotalCoches, Convert.ToInt32(Tram.Rows[Tramo][7]));
                             //Insertamos los coches provinientes de otros lados si es que hay.
                             Celda[0] = CalculoEntradaV(Tramo, Tram, Rel, Sim, Parrilla, ContadorSegundos, Entradas[Tramo]);
                             TotalCoches = Celda.Sum();
@@ -78,7 +78,7 @@ namespace ProjecteTFG
                             Rojo = !Rojo;
                             ContadorSegundos++;
                             Celda[Celda.Length - 1] = 0;
-                            Celda = DesplazarInt(Celda, "Verde", TotalCoches, Convert.ToInt32(Tram.Rows[Tramo][7])); ;
+                            Celda = DesplazarInt(Celda, "Verde", TotalCoches, Convert.ToInt32(Tram.Rows[Tramo][7]));
                             Celda[0] = CalculoEntradaV(Tramo, Tram, Rel, Sim, Parrilla, ContadorSegundos,Entradas[Tramo]);
                             TotalCoches = Celda.Sum();
                             TotalPeatones = TotalPeatones + CalcularPeatones(Tramo, Tram, Sim, Parrilla, ContadorSegundos);
@@ -356,7 +356,7 @@ namespace ProjecteTFG
                                 }
                                 break;
                         }
-                        Resultado = Convert.ToInt32(CalculoEntrada[iteracion % 11]);
+                        Resultado = CalculoEntrada[iteracion % 11];
                     }
                     break;
                 default:
@@ -373,7 +373,7 @@ namespace ProjecteTFG
                                 Sum = Sum + ObtencionEntradas(Tramo, i, Salidas);
                             }
                         }
-                        Resultado = Convert.ToInt32(Sum);
+                        Resultado = Sum;
                     }
                     break;
             }
@@ -430,7 +430,7 @@ namespace ProjecteTFG
                             break;
                     }
                     Parrilla.DataSource = Sim;
-                    return Convert.ToInt32(CalculoPeatones[iteracion % 11]);
+                    return CalculoPeatones[iteracion % 11];
 
                 }
         int[] DistribucionNormal(double Media, double Desviacion, int tiempo)
